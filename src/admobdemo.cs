@@ -1,0 +1,7 @@
+using UnityEngine;
+/// <summary>
+/// Has no members, so adding this component gives no behavior.
+/// </summary>
+public class admobdemo : MonoBehaviour
+{
+}
