@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
 using UnityEngine.SceneManagement;
-using SimpleJSON;
 
 /// <summary>
 /// Prize wheel that can be spun once every 8 hours. Timing uses server time from ExcelParser, and

@@ -4,7 +4,6 @@ using UnityEngine;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using UnityEngine.SceneManagement;
-using UnityEngine.Advertisements;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using GoogleMobileAds.Api;

@@ -1,0 +1,11 @@
+// Stand-in for Anti-Cheat Toolkit's ObscuredInt (CodeStage.AntiCheat.ObscuredTypes): holds an
+// int, with the conversions that Globals uses.
+namespace CodeStage.AntiCheat.ObscuredTypes {
+    public struct ObscuredInt {
+        readonly int value;
+        ObscuredInt(int value) { this.value = value; }
+        public static implicit operator ObscuredInt(int value) { return new ObscuredInt(value); }
+        public static implicit operator int(ObscuredInt value) { return value.value; }
+        public override string ToString() { return value.ToString(); }
+    }
+}
