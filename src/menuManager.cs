@@ -60,7 +60,7 @@ public class menuManager : MonoBehaviour {
 		if(shownDifficulty != Globals.difficulty) {
 			shownDifficulty = Globals.difficulty;
 			for(int i = 0; i < map_groups.Length; i++)
-				map_groups[i].SetActive(i == Globals.difficulty);
+				map_groups[i].SetActive(i % 3 == Globals.difficulty);
 		}
 	}
 

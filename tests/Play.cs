@@ -24,6 +24,17 @@ namespace Tests {
             if (start) Start();
         }
 
+        /// <summary>A saved value in the data file, as an earlier run left it.</summary>
+        public Play Prefs(string key, object value) {
+            PlayerPrefs.path = data;
+            PlayerPrefs.Reload();
+            if (value is int i) PlayerPrefs.SetInt(key, i);
+            else if (value is float f) PlayerPrefs.SetFloat(key, f);
+            else PlayerPrefs.SetString(key, (string)value);
+            PlayerPrefs.Save();
+            return this;
+        }
+
         public Play Start() {
             game = new Game(data, log.Add);
             return this;

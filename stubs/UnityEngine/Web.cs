@@ -1,7 +1,8 @@
 // Stand-in for the web servers that the game talks to (UnityWebRequest, WWW, asset bundles):
 // scheme://host/path is the file web/host/path beside the program (stubs/web in the source); a
 // missing file is a 404 with empty text, and every answer carries a Date header with the
-// machine's current time, as a web server's does.
+// machine's current time, as a web server's does. A device that is not reachable
+// (Application.internetReachability) gets a network error and no answer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,6 +12,7 @@ namespace UnityEngine {
         public static string root = Path.Combine(AppContext.BaseDirectory, "web");
         /// <summary>The file that stands for url, or null when there is none (a 404).</summary>
         public static string FileOf(string url) {
+            if (Application.internetReachability == NetworkReachability.NotReachable) return null;
             Uri uri = new Uri(url);
             string file = Path.Combine(root, uri.Host, uri.AbsolutePath.TrimStart('/'));
             return File.Exists(file) ? file : null;
@@ -62,9 +64,10 @@ namespace UnityEngine.Networking {
         internal static UnityWebRequest Answer(long code) { return new UnityWebRequest("") { responseCode = code }; }
         public AsyncOperation Send() {
             string file = WebServer.FileOf(url);
-            responseCode = file == null ? 404 : 200;
+            isNetworkError = Application.internetReachability == NetworkReachability.NotReachable;
+            responseCode = isNetworkError ? 0 : file == null ? 404 : 200;
             downloadHandler.text = file == null ? "" : File.ReadAllText(file);
-            headers["Date"] = WebServer.Date();
+            if (!isNetworkError) headers["Date"] = WebServer.Date();
             return new AsyncOperation();
         }
         public AsyncOperation SendWebRequest() { return Send(); }
