@@ -25,7 +25,7 @@ namespace Host {
             st.audio_source = sound.AddComponent<AudioSource>();
             st.audio_Impressive = new AudioClip { name = "impressive" };
             st.isImpressive = true;
-            Box("lift", new Vector3(0, 5, 50), new Vector3(10, 10, 4), true).AddComponent<liftTrigger>();
+            Box("lift", new Vector3(0, 5, 85), new Vector3(10, 10, 4), true).AddComponent<liftTrigger>();
             GameObject tp = Box("teleport", new Vector3(0, 2, 60), new Vector3(10, 4, 1), true);
             tp.AddComponent<tpHandler>().dest_point = Obj("destination").transform;
             tp.GetComponent<tpHandler>().dest_point.position = new Vector3(0, 1, 75);
@@ -49,8 +49,9 @@ namespace Host {
             ob.deadScreen = Obj("dead", ui, false);
             ob.respButton = Button("respawn", ob.deadScreen.transform, ob, "playerRespawn");
             ob.pauseSceen = Obj("pauseScreen", ui, false);
-            Button("resume", ob.pauseSceen.transform, ob, "PauseOff");
-            Button("restart", ob.pauseSceen.transform, ob, "gameRestart");
+            pause.onClick.AddPersistent(ob.pauseSceen, "SetActive", true);
+            Button("resume", ob.pauseSceen.transform, ob, "PauseOff").onClick.AddPersistent(ob.pauseSceen, "SetActive", false);
+            Button("restart", ob.pauseSceen.transform, ob, "gameRestart").onClick.AddPersistent(ob.pauseSceen, "SetActive", false);
             Button("exit", ob.pauseSceen.transform, ob, "gameExit");
             foreach (string s in new[] { "Surfcoef", "Gravity", "Sensivity" }) {
                 Slider slider = Add<Slider>(s.ToLower(), ob.pauseSceen.transform);
@@ -63,7 +64,7 @@ namespace Host {
             ob.rewardUI = Text("reward", ob.finishScreen.transform);
             ob.wrUI = Text("wr", ob.finishScreen.transform);
             Button("next", ob.finishScreen.transform, ob, "gameNext");
-            Button("restart", ob.finishScreen.transform, ob, "gameRestart");
+            Button("restart", ob.finishScreen.transform, ob, "gameRestart").onClick.AddPersistent(ob.finishScreen, "SetActive", false);
             Button("exit", ob.finishScreen.transform, ob, "gameExit");
             ob.useButtons_panel = Obj("buttons", ui, false);
             ob.useJoystick_panel = Obj("joystick", ui, false);

@@ -22,7 +22,7 @@ namespace Host {
             "jro_snowcrate", "kzarg_longbhop", "kzbr_cartoonbhop", "kzeed_prohop", "kzm_fatalisbhop", "mtd_mazebhop",
             "py_bunnz", "shtkz_bhoprun", "tundra_bhop" };
         /// <summary>The maps whose level comes from an asset bundle (the loading MapsUpdater's list).</summary>
-        public static readonly string[] Downloadable = { "bhop_iceberg", "tundra_bhop" };
+        public static readonly string[] Downloadable = { "bhop_iceberg", "jro_snowcrate" };
 
         public static void Register() {
             SceneManager.buildList.Clear();

@@ -114,8 +114,8 @@ public class BHopController : Photon.MonoBehaviour {
 		}
 		if(Globals.Dead || Globals.Finish)
 			return;
-		cc.Move(transform.forward * speed * dt + Vector3.up * vy * dt);
 		Globals.Time += dt;
+		cc.Move(transform.forward * speed * dt + Vector3.up * vy * dt);
 
 		syncTimer -= dt;
 		if(syncTimer <= 0f) {

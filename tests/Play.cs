@@ -55,6 +55,15 @@ namespace Tests {
         /// <summary>From the start to the menu (the auth scene waits 2 s).</summary>
         public Play ToMenu() { return Run("wait 2.5"); }
 
+        /// <summary>From the start to a map of the menu's list in a mode of modeManager.</summary>
+        public Play Level(string mode, string map = "bhop_blocks") {
+            int i = System.Array.IndexOf(Scenes.Maps, map);
+            return ToMenu().Run("call modeManager " + mode, "call modeManager setDifficulty " + (i > 40 ? 2 : i > 21 ? 1 : 0),
+                "wait 0.1", "tap maps/group" + (i > 40 ? 2 : i > 21 ? 1 : 0) + "/" + map, "wait 0.2");
+        }
+        public static Transform Player { get { return GameObject.Find("playa_local").transform; } }
+        public static BHopController Controller { get { return Player.GetComponent<BHopController>(); } }
+
         public static T Find<T>(string path) where T : Component { return GameObject.Find(path).GetComponent<T>(); }
         public static T One<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
         public string Text(string path) { return Find<UnityEngine.UI.Text>(path).text; }
