@@ -135,7 +135,8 @@ namespace Tests {
             Play p = new Play().Level("setMode_Offline").Run("call gameCanvas AddTouch", "wait 1.1");
             Assert.InRange(int.Parse(p.Text("gameCanvas/pause/fps")), 59, 60);
             Assert.Equal(Camera.main.transform.forward.z, GameObject.Find("sign").transform.forward.z, 3);
-            Assert.NotEqual(0f, GameObject.Find("gameCanvas").transform.Find("loading/loader").eulerAngles.z);
+            p.Run("add fistmerightround", "wait 0.1");
+            Assert.Equal(360f - 15f, Play.One<fistmerightround>().transform.eulerAngles.z, 1);
         }
     }
 }
