@@ -25,7 +25,7 @@ namespace Host {
             Debug.output = print;
             PlayerPrefs.path = dataFile;
             PlayerPrefs.Reload();
-            Engine.beforeFrame += PhotonNetwork.Deliver;
+            Engine.beforeUpdate += PhotonNetwork.Deliver;
             Scenes.Register();
             SceneManager.sceneLoaded += s => print("scene " + s.name);
             SceneManager.LoadScene(0);

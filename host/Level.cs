@@ -83,13 +83,14 @@ namespace Host {
             Text("hostViewers", view.transform);
             Button("next", view.transform, ob2, "nextTarget");
             Button("changeView", view.transform, ob2, "changeView");
-            Button("exit", view.transform, ob2, "gameExit");
+            Button("exit", view.transform, ob2, "sendExit").onClick.AddPersistent(ob2, "gameExit");
             ob2.chMode_btn = Button("changeMode", view.transform, ob2, "changeMode").gameObject;
             ob2.raseUIs = Array(5, i => Text("race" + i, view.transform, "", false));
 
             GameObject race = Obj("raceController");
             race.AddComponent<PhotonView>().viewID = 1;
-            race.AddComponent<raceController>().animatespeed = 0.5f;
+            ob.cheatInf.AddPersistent(race.AddComponent<raceController>(), "CheaterInform", 0);
+            race.GetComponent<raceController>().animatespeed = 0.5f;
 
             gameManager gm = Obj("gameManager").AddComponent<gameManager>();
             gm.player = player;

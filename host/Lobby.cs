@@ -48,7 +48,10 @@ namespace Host {
             mp.race_slot = race;
             mp.race_notrooms = Obj("races_none", lobby, false);
             mp.race_joinwin = Obj("racewin", lobby, false);
+            Button("newrace", lobby, mp.race_joinwin, "SetActive", true);
             mp.race_joinwinname = Add<InputField>("title", mp.race_joinwin.transform);
+            menu.race_pass = Add<InputField>("password", mp.race_joinwin.transform);
+            menu.multiplayer = mp;
             return mp;
         }
     }

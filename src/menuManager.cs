@@ -17,6 +17,8 @@ public class menuManager : MonoBehaviour {
 	public Text[] records_speed;
 	public GameObject[] map_groups;
 	public invManager inv_manager;
+	public multiplayerManager multiplayer;
+	public InputField race_pass;
 
 	public Toggle chat_toggle;
 	public Toggle autoR_toggle;
@@ -89,10 +91,45 @@ public class menuManager : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// A map of the list; in a race mode it makes a new race on it, named "test_" and the race
+	/// window's title, private when a password is typed.
+	/// </summary>
+	public void playMap(int index) {
+		if(Globals.isRace)
+			setRace("test_" + multiplayer.race_joinwinname.text, map_names[index], race_pass.text);
+		loadLevel(index);
+	}
+
+	/// <summary>A race of the lobby's list: its room, map and password, and its scene.</summary>
+	public void joinRace(GameObject slot) {
+		Transform info = slot.transform.Find("mapinf");
+		Transform pass = slot.transform.Find("password");
+		setRace("test_" + info.GetChild(0).GetComponent<Text>().text, info.GetChild(1).GetComponentInChildren<Text>().text,
+			pass.gameObject.activeSelf ? pass.GetComponentInChildren<Text>().text : string.Empty);
+		loadLevel(Array.IndexOf(map_names, slot.transform.Find("roommap").GetComponent<Text>().text));
+	}
+
+	void setRace(string room, string map, string pass) {
+		Globals.raceRoomName = room;
+		Globals.raceMap = map;
+		Globals.racePass = pass;
+	}
+
+	/// <summary>After spectatorConnect.setTargetConnect: that room's map, as its viewer.</summary>
+	public void watchRoom() {
+		Globals.isRace = false;
+		Globals.isOffline = false;
+		Globals.isMP_SpectatorHost = false;
+		Globals.isMP_SpectatorView = true;
+		Globals.isSpeedrun = Globals.MP_SpectatorViewRoom.EndsWith("_speed");
+		loadLevel(Array.IndexOf(map_names, Globals.MP_SpectatorViewMap));
+	}
+
+	/// <summary>
 	/// Loads map number index; a map that the loading MapsUpdater lists is fetched first and loads
 	/// when its bundle is there (OnObjLoaded).
 	/// </summary>
-	public void playMap(int index) {
+	void loadLevel(int index) {
 		loadingScene = index + 3;
 		ChatNewGui chat = FindObjectOfType<ChatNewGui>();
 		MapsUpdater mu = (chat != null) ? chat.GetComponent<MapsUpdater>() : null;

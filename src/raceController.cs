@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
@@ -60,6 +61,10 @@ public class raceController : Photon.MonoBehaviour
 
     void Update()
     {
+        // The room's racers and spectators, by their nicknames.
+        curplayers = string.Join("~", FindObjectsOfType<BHopController>().Select(c => c.photonView.owner.NickName));
+        curspectators = string.Join("~", FindObjectsOfType<BHopSpectator>().Select(c => c.photonView.owner.NickName));
+
         if (Globals.isRace && raceUIs[2] != null && !raceUIs[2].gameObject.activeInHierarchy)
         {
             raceUIs[2].gameObject.SetActive(true);

@@ -54,6 +54,8 @@ public class RoomInfo {
     public bool IsVisible { get; internal set; }
     public Hashtable CustomProperties { get; } = new Hashtable();
     internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
+    /// <summary>The server's cache of PhotonNetwork.Instantiate calls, replayed to a joining client.</summary>
+    internal readonly List<(PhotonPlayer owner, string prefab, Vector3 position, Quaternion rotation, int viewID)> made = new List<(PhotonPlayer, string, Vector3, Quaternion, int)>();
     public int PlayerCount { get { return players.Count; } }
 }
 
@@ -79,14 +81,21 @@ public class PhotonView : UnityEngine.MonoBehaviour {
     public PhotonPlayer owner;
     public bool isMine { get { return owner == null || owner.IsLocal; } }
     public static PhotonView Find(int viewID) { return UnityEngine.Object.FindObjectsOfType<PhotonView>().FirstOrDefault(v => v.viewID == viewID); }
-    /// <summary>Runs the [PunRPC] method on this view's scripts (every copy lives in this process).</summary>
-    public void RPC(string method, PhotonTargets target, params object[] args) { gameObject.SendMessage(method, args); }
-    public void RPC(string method, PhotonPlayer target, params object[] args) { gameObject.SendMessage(method, args); }
+    /// <summary>Runs the [PunRPC] method on this view's scripts when this client is a target; the
+    /// server's log (PhotonServer.rpcs) keeps every call, for the other clients.</summary>
+    public void RPC(string method, PhotonTargets target, params object[] args) { Send(method, target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered, args); }
+    public void RPC(string method, PhotonPlayer target, params object[] args) { Send(method, target.IsLocal, args); }
+    void Send(string method, bool here, object[] args) {
+        PhotonServer.rpcs.Add(viewID + " " + method + " " + string.Join(" ", args.Select(a => a is string[] l ? string.Join(",", l) : a)));
+        if (here) gameObject.SendMessage(method, args);
+    }
 }
 
 /// <summary>The in-process server: its rooms, and the calls that other clients would make.</summary>
 public static class PhotonServer {
     public static readonly List<Room> rooms = new List<Room>();
+    /// <summary>Every RPC sent, as "viewID method args".</summary>
+    public static readonly List<string> rpcs = new List<string>();
     static int lastPlayer = 1;
 
     public static Room AddRoom(string name, Hashtable properties, int maxPlayers = 0) {
@@ -103,17 +112,23 @@ public static class PhotonServer {
         ListChanged();
         return p;
     }
-    /// <summary>Another client's PhotonNetwork.Instantiate.</summary>
-    public static GameObject Instantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation) {
-        GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(prefabName), position, rotation);
+    /// <summary>Another client's PhotonNetwork.Instantiate: made here when this client is in its room.</summary>
+    public static GameObject Instantiate(Room room, PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation) {
+        var made = (owner, prefabName, position, rotation, owner.ID * 1000 + ++PhotonNetwork.lastView);
+        room.made.Add(made);
+        return PhotonNetwork.room == room ? Make(made) : null;
+    }
+    internal static GameObject Make((PhotonPlayer owner, string prefab, Vector3 position, Quaternion rotation, int viewID) made) {
+        GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(made.prefab), made.position, made.rotation);
         PhotonView view = go.GetComponent<PhotonView>();
-        view.owner = owner;
-        view.viewID = owner.ID * 1000 + ++PhotonNetwork.lastView;
+        view.owner = made.owner;
+        view.viewID = made.viewID;
         return go;
     }
     /// <summary>Another client leaves: its objects go with it.</summary>
     public static void RemovePlayer(Room room, PhotonPlayer player) {
         room.players.Remove(player);
+        room.made.RemoveAll(m => m.owner == player);
         foreach (PhotonView v in UnityEngine.Object.FindObjectsOfType<PhotonView>())
             if (v.owner == player) UnityEngine.Object.Destroy(v.gameObject);
         if (PhotonNetwork.room == room) PhotonNetwork.Answer(() => Engine.Broadcast("OnPhotonPlayerDisconnected", player));
@@ -139,6 +154,7 @@ public static class PhotonNetwork {
     public static int countOfPlayersInRooms { get { return PhotonServer.rooms.Sum(r => r.PlayerCount); } }
     public static int countOfPlayers { get { return countOfPlayersInRooms + (online && room == null ? 1 : 0); } }
     internal static int lastView;
+    static bool joining;
     static readonly List<Action> answers = new List<Action>();
 
     /// <summary>The server's answers, delivered at the start of a frame (the host hooks it).</summary>
@@ -175,25 +191,35 @@ public static class PhotonNetwork {
         return insideLobby ? PhotonServer.rooms.Where(r => r.IsVisible).ToArray() : new RoomInfo[0];
     }
 
+    /// <summary>A client that is in a room, or joining one, can't join another.</summary>
+    static bool CanJoin(string operation) {
+        if (connected && !joining && room == null) return joining = true;
+        Debug.Log(operation + " failed: " + (connected ? "in a room or joining one" : "not connected"));
+        return false;
+    }
     public static bool CreateRoom(string roomName, RoomOptions options, TypedLobby lobby) {
-        if (!connected) { Debug.Log("CreateRoom failed: not connected"); return false; }
+        if (!CanJoin("CreateRoom")) return false;
         Answer(() => {
+            joining = false;
             if (!offlineMode && PhotonServer.rooms.Any(r => r.Name == roomName)) Engine.Broadcast("OnPhotonCreateRoomFailed");
             else Join(new Room(roomName, options), true);
         });
         return true;
     }
     public static bool JoinOrCreateRoom(string roomName, RoomOptions options, TypedLobby lobby) {
-        if (!connected) { Debug.Log("JoinOrCreateRoom failed: not connected"); return false; }
+        if (!CanJoin("JoinOrCreateRoom")) return false;
         Answer(() => {
             Room r = offlineMode ? null : PhotonServer.rooms.FirstOrDefault(x => x.Name == roomName);
+            joining = false;
             Join(r ?? new Room(roomName, options), r == null);
         });
         return true;
     }
     public static bool JoinRandomRoom() {
+        if (!CanJoin("JoinRandomRoom")) return false;
         Answer(() => {
             Room r = PhotonServer.rooms.FirstOrDefault(x => x.IsOpen && x.IsVisible && (x.MaxPlayers == 0 || x.PlayerCount < x.MaxPlayers));
+            joining = false;
             if (r == null) Engine.Broadcast("OnPhotonRandomJoinFailed");
             else Join(r, false);
         });
@@ -204,6 +230,7 @@ public static class PhotonNetwork {
         r.players.Add(player);
         room = r;
         insideLobby = false;
+        foreach (var made in r.made.ToList()) PhotonServer.Make(made);
         if (created) Engine.Broadcast("OnCreatedRoom");
         Engine.Broadcast("OnPhotonCustomRoomPropertiesChanged", r.CustomProperties);
         Engine.Broadcast("OnJoinedRoom");
@@ -224,18 +251,18 @@ public static class PhotonNetwork {
     static void Leave() {
         if (room == null) return;
         room.players.Remove(player);
+        room.made.RemoveAll(m => m.owner == player);
         foreach (PhotonView v in UnityEngine.Object.FindObjectsOfType<PhotonView>())
             if (v.owner == player) UnityEngine.Object.Destroy(v.gameObject);
         if (room.PlayerCount == 0) PhotonServer.rooms.Remove(room);
         room = null;
     }
 
-    /// <summary>Makes the Resources prefab, its PhotonView owned by the local player.</summary>
+    /// <summary>Makes the Resources prefab, its PhotonView owned by the local player; the room's
+    /// other clients get it too.</summary>
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group) {
-        GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(prefabName), position, rotation);
-        PhotonView view = go.GetComponent<PhotonView>();
-        view.owner = player;
-        view.viewID = player.ID * 1000 + ++lastView;
-        return go;
+        var made = (player, prefabName, position, rotation, player.ID * 1000 + ++lastView);
+        room.made.Add(made);
+        return PhotonServer.Make(made);
     }
 }

@@ -68,16 +68,16 @@ namespace Tests {
         }
 
         [Fact]
-        public void ReloadResumesFromTheCheckpointOncePaused() {
-            Play p = new Play().Level("setMode_Offline").Run("call gameCanvas AddTouch", "wait 4");
+        public void BackFromViewingResumesFromTheCheckpointOncePaused() {
+            Play p = new Play().ToMenu().Run("tap lobby/enter", "wait 0.1").Level("setMode_MP_Spectator").Run("call gameCanvas AddTouch", "wait 4");
             float saved = Globals.lastTime;
-            p.Run("call gameCanvas OnJoinedLobby", "wait 0.1");
+            p.Run("call gameCanvas changeMode", "wait 0.2", "call viewCanvas changeMode", "wait 0.2");
             Assert.Equal(saved, Globals.Time, 3);
             Assert.Equal(21f, Play.Player.position.z);
             Assert.True(Time.timeScale < 0.001f);
             Assert.False(Globals.inGame);
             Assert.Equal(0, Globals.lastRespawn);
-            p.Run("call gameCanvas OnJoinedLobby", "wait 0.1");
+            p.Run("call gameCanvas changeMode", "wait 0.2", "call viewCanvas changeMode", "wait 0.2");
             Assert.Equal(0f, Globals.Time);
             Assert.Equal(0f, Play.Player.position.z);
         }

@@ -14,8 +14,9 @@ namespace UnityEngine {
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Pending> invokes = new List<Pending>();
         internal static bool loading;
-        /// <summary>Runs at the start of every frame (the network stand-ins deliver here).</summary>
-        public static event Action beforeFrame;
+        /// <summary>Runs every frame after the new scripts' Start, before Update (the network
+        /// stand-ins deliver here, as their handler's Update would).</summary>
+        public static event Action beforeUpdate;
 
         internal class Pending {
             public MonoBehaviour owner;
@@ -27,7 +28,7 @@ namespace UnityEngine {
         public static void Reset() {
             foreach (GameObject go in objects.ToList()) go.destroyed = true;
             objects.Clear(); coroutines.Clear(); invokes.Clear();
-            beforeFrame = null;
+            beforeUpdate = null;
             Time.Reset();
             SceneManager.Reset();
             Input.touches.Clear();
@@ -36,11 +37,11 @@ namespace UnityEngine {
         /// <summary>One frame of the player loop, frameTime seconds of real time long.</summary>
         public static void Frame(float frameTime) {
             Time.Step(frameTime);
-            beforeFrame?.Invoke();
             SceneManager.LoadPending();
             List<MonoBehaviour> scripts = Scripts();
             foreach (MonoBehaviour b in scripts)
                 if (!b.started && Runs(b)) { b.started = true; Call(b, "Start", null); }
+            beforeUpdate?.Invoke();
             foreach (MonoBehaviour b in scripts) if (b.started && Runs(b)) Call(b, "Update", null);
             foreach (Pending p in invokes.ToList())
                 if (p.at <= Time.time) { invokes.Remove(p); if (p.owner && p.owner.gameObject.activeInHierarchy) Call(p.owner, p.method, null); }
