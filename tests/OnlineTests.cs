@@ -13,7 +13,7 @@ namespace Tests {
             return room;
         }
         static PhotonView Join(Room room, string nick, string prefab) {
-            return PhotonServer.Instantiate(room, PhotonServer.AddPlayer(room, nick), prefab, Vector3.up, Quaternion.identity)?.GetComponent<PhotonView>();
+            return PhotonServer.Instantiate(room, PhotonServer.AddPlayer(room, nick), prefab, new Vector3(3, 1, 0), Quaternion.identity)?.GetComponent<PhotonView>();
         }
         static Play Online(string mode, string map = "bhop_blocks") {
             return new Play().ToMenu().Run("tap lobby/enter", "wait 0.1").Level(mode, map).Run("wait 0.1");
@@ -153,6 +153,83 @@ namespace Tests {
             p.Run("tap viewCanvas/exit", "wait 0.1");
             Assert.Equal(sent + 1, PhotonServer.rpcs.Count(r => r.Contains("RPC_Disconnect")));
             Assert.Equal("scene menu", p.log.Last(l => l.StartsWith("scene")));
+        }
+    
+        [Fact]
+        public void SpeedrunHostRoomsEndInSpeed() {
+            Online("setMode_MP_SpectatorWatch");
+            Assert.Equal("bhop_blocks_speed", PhotonNetwork.room.Name);
+            Assert.Equal(12f, Play.Controller.gravity);
+        }
+
+        static Play Race(string title) {
+            return new Play().ToMenu().Run("tap lobby/enter", "wait 0.1", "call modeManager setMode_MP_RaceBhop", "tap lobby/newrace",
+                "set lobby/racewin/title " + title, "tap maps/group0/bhop_blocks", "wait 0.2");
+        }
+
+        [Fact]
+        public void RaceCountsDownRestartsAloneFreezesStartsAndIsWon() {
+            Play p = Race("cup");
+            Assert.Equal("Race starts in: 30", p.Text("gameCanvas/race0"));
+            p.Run("wait 31");
+            Assert.Equal("Race starts in: 29", p.Text("gameCanvas/race0"));
+            Join(PhotonNetwork.room, "rival", "FPSControllerBhop");
+            p.Run("wait 24");
+            Assert.Equal("5", p.Text("gameCanvas/race0"));
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal(150, Play.Find<Text>("gameCanvas/race0").fontSize);
+            p.Run("wait 4.7");
+            Assert.Equal("START", p.Text("gameCanvas/race0"));
+            p.Run("wait 0.2", "call gameCanvas AddTouch");
+            Assert.False(Play.One<raceController>().racebegan);
+            Assert.Equal(1f, Time.timeScale);
+            p.Run("wait 15");
+            Assert.Equal(10, (int)Globals.points);
+            Assert.StartsWith("You win!!!\nTime: ", p.Text("gameCanvas/race1"));
+            Assert.EndsWith("You earned: 10 BP", p.Text("gameCanvas/race1"));
+            Assert.True(Play.One<raceController>().racebegan);
+            Assert.False(Globals.Finish);
+        }
+
+        [Fact]
+        public void RaceTellsOthersWinAndEveryoneLeft() {
+            Play p = Race("cup");
+            Room room = PhotonNetwork.room;
+            PhotonView rival = Join(room, "rival", "FPSControllerBhop");
+            Play.One<raceController>().photonView.RPC("RaceFinish", PhotonTargets.All, "rival", "12.5");
+            p.Run("wait 0.2");
+            Assert.Equal("rival wins!!!\nTime: 12.5", p.Text("gameCanvas/race1"));
+            p.Run("wait 30.5", "call gameCanvas AddTouch", "wait 2");
+            Assert.False(Play.One<raceController>().racebegan);
+            PhotonServer.RemovePlayer(room, rival.owner);
+            p.Run("wait 0.2");
+            Assert.Equal("You win!\nEveryone left the map.", p.Text("gameCanvas/race1"));
+            Assert.Equal(0, (int)Globals.points);
+        }
+
+        [Fact]
+        public void RaceCheatsAreTold() {
+            Play p = Race("cup").Run("call gameCanvas AddTouch", "wait 15");
+            Assert.Equal("Wait for start!", p.Text("gameCanvas/race1"));
+            p.Run("wait 0.2");
+            Assert.True(Globals.Time < 2f && !Globals.Finish);
+            Join(PhotonNetwork.room, "rival", "FPSControllerBhop");
+            p.Run("wait 17.5", "call gameCanvas playerRespawn", "wait 15");
+            Assert.Equal("Unreal time, try again!", p.Text("gameCanvas/race1"));
+            Assert.Equal(0, (int)Globals.points);
+        }
+
+        [Fact]
+        public void MissedRaceStartSwitchesToViewer() {
+            Play p = new Play(false);
+            Room room = AddRoom("test_late", "bhop_blocks:bhop_blocks", "a");
+            room.CustomProperties["val"] = "-40";
+            p.Start().ToMenu().Run("tap lobby/enter", "wait 0.1", "call modeManager setMode_MP_RaceBhop");
+            GameObject.Find("lobby/races").transform.GetChild(1).Find("join").GetComponent<Button>().onClick.Invoke();
+            p.Run("wait 0.5");
+            Assert.True(Globals.isMP_SpectatorView);
+            Assert.NotNull(GameObject.Find("spectator_local"));
+            Assert.Equal(room, PhotonNetwork.room);
         }
     }
 }
