@@ -14,6 +14,7 @@ namespace UnityEngine {
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Pending> invokes = new List<Pending>();
         internal static bool loading;
+        static int frame;
         /// <summary>Runs every frame after the new scripts' Start, before Update (the network
         /// stand-ins deliver here, as their handler's Update would).</summary>
         public static event Action beforeUpdate;
@@ -37,6 +38,7 @@ namespace UnityEngine {
         /// <summary>One frame of the player loop, frameTime seconds of real time long.</summary>
         public static void Frame(float frameTime) {
             Time.Step(frameTime);
+            frame++;
             SceneManager.LoadPending();
             List<MonoBehaviour> scripts = Scripts();
             foreach (MonoBehaviour b in scripts)
@@ -127,7 +129,7 @@ namespace UnityEngine {
                 if (!c.owner || !c.owner.gameObject.activeInHierarchy) { c.done = true; break; }
                 if (c.waitFor != null && !c.waitFor.done) return;
                 c.waitFor = null;
-                if (c.resumeAt > Time.time) return;
+                if (c.resumeFrame > frame || c.resumeAt > Time.time) return;
                 IEnumerator top = c.stack.Peek();
                 bool moved;
                 try {
@@ -145,7 +147,8 @@ namespace UnityEngine {
                 object y = top.Current;
                 if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
                 if (y is Coroutine other) { c.waitFor = other; continue; }
-                c.resumeAt = y is WaitForSeconds w ? Time.time + w.seconds : Time.time + 1e-9f;
+                if (y is WaitForSeconds w) c.resumeAt = Time.time + w.seconds;
+                else c.resumeFrame = frame + 1;
                 return;
             }
             coroutines.Remove(c);

@@ -144,6 +144,7 @@ namespace UnityEngine {
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal Coroutine waitFor;
         internal float resumeAt;
+        internal int resumeFrame;
         internal bool done;
     }
     public sealed class WaitForSeconds : YieldInstruction {
