@@ -31,6 +31,15 @@ namespace Tests {
         }
 
         [Fact]
+        public void SettingsGiveAutoRespawnAndTheJoystick() {
+            Play p = new Play(false).Prefs("enableAutoR", 1).Prefs("useJoystick", 1).Start().Level("setMode_Offline");
+            Assert.True(p.Active("gameCanvas/joystick") && !p.Active("gameCanvas/buttons"));
+            p.Run("call gameCanvas joystickJump", "drag 450 0", "wait 3");
+            Assert.Contains("U", p.log);
+            Assert.False(Globals.Dead || p.Active("gameCanvas/dead"));
+        }
+
+        [Fact]
         public void CheckpointsOnlyMoveForwardAndRespawnWithoutOneResetsTheTimer() {
             Play p = new Play().Level("setMode_Offline").Run("call gameCanvas AddTouch", "wait 2");
             gameManager gm = Play.One<gameManager>();
