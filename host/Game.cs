@@ -64,7 +64,7 @@ namespace Host {
                     case "quit": End(); break;
                     default: print("error: unknown command " + w[0]); break;
                 }
-            } catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is InvalidOperationException) {
+            } catch (Exception e) {
                 print("error: " + e.Message);
             }
         }
