@@ -127,12 +127,16 @@ public static class PhotonServer {
     }
     /// <summary>Another client leaves: its objects go with it.</summary>
     public static void RemovePlayer(Room room, PhotonPlayer player) {
+        Drop(room, player);
+        if (PhotonNetwork.room == room) PhotonNetwork.Answer(() => Engine.Broadcast("OnPhotonPlayerDisconnected", player));
+        ListChanged();
+    }
+    /// <summary>A player leaves room: its instantiations go from the cache and its objects with it.</summary>
+    internal static void Drop(Room room, PhotonPlayer player) {
         room.players.Remove(player);
         room.made.RemoveAll(m => m.owner == player);
         foreach (PhotonView v in UnityEngine.Object.FindObjectsOfType<PhotonView>())
             if (v.owner == player) UnityEngine.Object.Destroy(v.gameObject);
-        if (PhotonNetwork.room == room) PhotonNetwork.Answer(() => Engine.Broadcast("OnPhotonPlayerDisconnected", player));
-        ListChanged();
     }
     internal static void ListChanged() {
         if (PhotonNetwork.insideLobby && PhotonNetwork.room == null) PhotonNetwork.Answer(() => Engine.Broadcast("OnReceivedRoomListUpdate"));
@@ -157,7 +161,7 @@ public static class PhotonNetwork {
     static bool joining;
     static readonly List<Action> answers = new List<Action>();
 
-    /// <summary>The server's answers, delivered at the start of a frame (the host hooks it).</summary>
+    /// <summary>The server's answers, delivered once a frame before Update (the host hooks it).</summary>
     public static void Deliver() {
         List<Action> now = answers.ToList();
         answers.Clear();
@@ -250,10 +254,7 @@ public static class PhotonNetwork {
     }
     static void Leave() {
         if (room == null) return;
-        room.players.Remove(player);
-        room.made.RemoveAll(m => m.owner == player);
-        foreach (PhotonView v in UnityEngine.Object.FindObjectsOfType<PhotonView>())
-            if (v.owner == player) UnityEngine.Object.Destroy(v.gameObject);
+        PhotonServer.Drop(room, player);
         if (room.PlayerCount == 0) PhotonServer.rooms.Remove(room);
         room = null;
     }
