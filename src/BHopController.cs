@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using GooglePlayGames;
+using GooglePlayGames.BasicApi;
 
 /// <summary>
 /// The local player's controller on the "FPSControllerBhop" prefab. It runs at speed along the
@@ -63,10 +64,12 @@ public class BHopController : Photon.MonoBehaviour {
 
 	/// <summary>
 	/// Shows the start text and the chosen control panel, and holds the game until the first touch
-	/// or jump.
+	/// or jump. A new run is neither dead nor finished.
 	/// </summary>
 	public void SStart() {
 		gm = FindObjectOfType<gameManager>();
+		Globals.Dead = false;
+		Globals.Finish = false;
 		startText.SetActive(true);
 		useJoystick_panel.SetActive(PlayerPrefs.GetInt("useJoystick") == 1);
 		useButtons_panel.SetActive(PlayerPrefs.GetInt("useJoystick") != 1);
@@ -99,6 +102,9 @@ public class BHopController : Photon.MonoBehaviour {
 			gyroYaw = g;
 		}
 		transform.rotation = Quaternion.Euler(0f, transform.eulerAngles.y + turn, 0f);
+		// While the run stands (dead or finished) the player neither moves nor falls.
+		if(Globals.Dead || Globals.Finish)
+			return;
 
 		if(Globals.isSurfMode && !surf && jumpHeld)
 			SurfEnable(true);
@@ -112,8 +118,6 @@ public class BHopController : Photon.MonoBehaviour {
 				speed = Mathf.Min(maxSpeed, speed + airAccel * dt);
 			vy -= gravity * dt * ((surf && strafe != 0) ? (1f - surfcoef) : 1f);
 		}
-		if(Globals.Dead || Globals.Finish)
-			return;
 		Globals.Time += dt;
 		cc.Move(transform.forward * speed * dt + Vector3.up * vy * dt);
 
@@ -151,7 +155,7 @@ public class BHopController : Photon.MonoBehaviour {
 	/// <summary>
 	/// In a race the winner is set for the room; a finish during the countdown, or faster than the
 	/// race has run, is a cheat. Otherwise the time, the best time (kept under the map's name,
-	/// with "_speed" in speedrun) and the BP reward are shown.
+	/// with "_speed" in speedrun), the BP reward and the top score of the map's board are shown.
 	/// </summary>
 	void Finish() {
 		Globals.Finish = true;
@@ -173,8 +177,13 @@ public class BHopController : Photon.MonoBehaviour {
 			PlayerPrefs.SetFloat(key, Globals.Time);
 		int bp = record ? recordBP : finishBP;
 		Globals.receivePoints(bp);
-		if(Social.localUser.authenticated)
+		if(Social.localUser.authenticated) {
 			Social.ReportScore((long)(Globals.Time * 1000f), key, null);
+			PlayGamesPlatform.Instance.LoadScores(key, LeaderboardStart.TopScores, 1, LeaderboardCollection.Public, LeaderboardTimeSpan.AllTime, (data) => {
+				if(data.Valid)
+					wrUI.text = "World record: " + (data.PlayerScore.value / 1000f).ToString("F3");
+			});
+		}
 		finishScreen.SetActive(true);
 		yourtimeUI.text = "Your time: " + Globals.Time.ToString("F3");
 		besttimeUI.text = "Best time: " + PlayerPrefs.GetFloat(key).ToString("F3");

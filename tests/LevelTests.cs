@@ -26,8 +26,19 @@ namespace Tests {
             Assert.Equal(Globals.Time, PlayerPrefs.GetFloat("bhop_blocks"));
             Assert.Equal("Best time: " + Globals.Time.ToString("F3"), p.Text("gameCanvas/finish/besttime"));
             Assert.Equal("+50 BP", p.Text("gameCanvas/finish/reward"));
+            Assert.Equal("World record: " + ((long)(Globals.Time * 1000f) / 1000f).ToString("F3"), p.Text("gameCanvas/finish/wr"));
             Assert.Equal(50, (int)Globals.points);
             Assert.Contains("interstitial ad YOUR_AD_UNIT_ID", p.log);
+        }
+
+        [Fact]
+        public void ARunAfterAFinishAndExitOrARestOnTheDeadScreenPlaysAsTheFirst() {
+            Play p = new Play().Level("setMode_Offline").Run("call gameCanvas AddTouch", "wait 16");
+            Assert.True(Globals.Finish);
+            p.Run("tap gameCanvas/finish/exit").Level("setMode_Offline").Run("call gameCanvas AddTouch", "drag 450 0", "wait 3");
+            Assert.True(Globals.Dead && p.Active("gameCanvas/dead"));
+            p.Run("wait 20", "tap gameCanvas/dead/respawn", "wait 16");
+            Assert.True(Globals.Finish && !Globals.Dead);
         }
 
         [Fact]
