@@ -93,7 +93,6 @@ namespace Host {
             sync.mapnames = sync.mapids;
 
             Settings(ui, menu);
-            Obj("timer").AddComponent<TimerController>();
             Obj("ACManager").AddComponent<ACManager>();
             Obj("AppMetrica").AddComponent<AppMetrica>();
             Obj("metrica").AddComponent<AppMetricaStratum.am_Stratum>();
@@ -120,14 +119,16 @@ namespace Host {
         }
 
         /// <summary>The item catalogue: knives 0-19 and gloves 0-11, classes by case with their
-        /// subclasses, rarest last, and each subclass's sell price.</summary>
+        /// subclasses, rarest last, and each subclass's sell price. The last class is one that only
+        /// knives use, as invManager's lookup reads gloves up to the class before it.</summary>
         static invManager Inventory(Transform ui, shopManager shop) {
             invManager inv = Obj("inventory", ui).AddComponent<invManager>();
             inv.ClassCostValues = new[] {
                 new invManager.ClassCosts { name = "Knives", IndexClass = new[] { "0,1,2,3,4", "5,6,7", "8,9" }, costs = new[] { "50", "150", "400" } },
                 new invManager.ClassCosts { name = "Elite knives", IndexClass = new[] { "10,11,12,13", "14,15,16", "17,18,19" }, costs = new[] { "200", "500", "1200" } },
                 new invManager.ClassCosts { name = "Gloves", IndexClass = new[] { "0,1,2,3", "4,5" }, costs = new[] { "80", "300" } },
-                new invManager.ClassCosts { name = "Elite gloves", IndexClass = new[] { "6,7,8", "9,10,11" }, costs = new[] { "250", "900" } } };
+                new invManager.ClassCosts { name = "Elite gloves", IndexClass = new[] { "6,7,8", "9,10,11" }, costs = new[] { "250", "900" } },
+                new invManager.ClassCosts { name = "Starter knife", IndexClass = new[] { "0" }, costs = new[] { "0" } } };
             inv.knives_image = Sprites("knife_", 20);
             inv.gloves_image = Sprites("gloves_", 12);
             inv._shM = shop;
@@ -177,6 +178,7 @@ namespace Host {
                 return item;
             });
             cases.opencase_panel = panel;
+            Button("casesMenu", ui, cases, "Start");
             return cases;
         }
 
@@ -187,6 +189,7 @@ namespace Host {
             rs.spin_btn = Button("spin", panel.transform, rs, "startSpin");
             rs.spin_waitTime = Text("text", rs.spin_btn.transform);
             rs.back_btn = Button("back", panel.transform, rs, "closeSpin");
+            rs.spin_btn.onClick.AddPersistent(rs.back_btn, "set_interactable", false);
             rs.wheel_tr = (RectTransform)Obj("wheel", panel.transform).transform;
             for (int k = 1; k <= 10; k++) {
                 GameObject seg = Obj("roulette (" + k + ")", rs.wheel_tr);

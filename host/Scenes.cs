@@ -33,10 +33,11 @@ namespace Host {
             Prefabs();
         }
 
-        /// <summary>The start scene: chatOn, and the lasting "CanvasChat" with the chat, the loading
-        /// MapsUpdater and LoadBundle.</summary>
+        /// <summary>The start scene: chatOn, the lasting "timer", and the lasting "CanvasChat" with
+        /// the chat, the loading MapsUpdater and LoadBundle.</summary>
         static void Start() {
             Obj("chatOn").AddComponent<chatOn>();
+            Obj("timer").AddComponent<TimerController>();
             GameObject canvas = Obj("CanvasChat");
             ChatNewGui chat = canvas.AddComponent<ChatNewGui>();
             chat.chat_panel = Obj("chat", canvas.transform, false);

@@ -115,14 +115,23 @@ public class menuManager : MonoBehaviour {
 		Globals.racePass = pass;
 	}
 
-	/// <summary>After spectatorConnect.setTargetConnect: that room's map, as its viewer.</summary>
+	/// <summary>
+	/// After spectatorConnect.setTargetConnect: that room's map, as its viewer. The map is the part
+	/// of the room's "map" before the first ':'; a "test_" room is a race, "scene:raceMap" with
+	/// "private:" and its password after it.
+	/// </summary>
 	public void watchRoom() {
-		Globals.isRace = false;
+		string[] map = Globals.MP_SpectatorViewMap.Split(new[] {':'}, 2);
+		Globals.isRace = Globals.MP_SpectatorViewRoom.StartsWith("test_");
+		if(Globals.isRace) {
+			int priv = map[1].IndexOf("private:");
+			setRace(Globals.MP_SpectatorViewRoom, (priv < 0) ? map[1] : map[1].Substring(0, priv), (priv < 0) ? string.Empty : map[1].Substring(priv + 8));
+		}
 		Globals.isOffline = false;
 		Globals.isMP_SpectatorHost = false;
 		Globals.isMP_SpectatorView = true;
 		Globals.isSpeedrun = Globals.MP_SpectatorViewRoom.EndsWith("_speed");
-		loadLevel(Array.IndexOf(map_names, Globals.MP_SpectatorViewMap));
+		loadLevel(Array.IndexOf(map_names, map[0]));
 	}
 
 	/// <summary>

@@ -1,5 +1,6 @@
 // Stand-in for Google Play Games (PlayGamesPlatform, BasicApi): sign-in answers true for the
-// machine's user; a leaderboard holds only the scores that were reported to it.
+// machine's user; a leaderboard holds only the scores that were reported to it, and its scores
+// come on a later frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -38,10 +39,16 @@ namespace GooglePlayGames {
             if (!boards.TryGetValue(board, out long best) || score < best) boards[board] = score;
             callback?.Invoke(true);
         }
+        /// <summary>Answers on a later frame, as the service does.</summary>
         public void LoadScores(string board, LeaderboardStart start, int rowCount, LeaderboardCollection collection,
                 LeaderboardTimeSpan timeSpan, Action<LeaderboardScoreData> callback) {
-            bool has = user.authenticated && boards.TryGetValue(board, out long score);
-            callback(new LeaderboardScoreData { Valid = has, PlayerScore = has ? new PlayGamesScore { value = boards[board] } : null });
+            Action answer = null;
+            answer = () => {
+                Engine.beforeUpdate -= answer;
+                bool has = user.authenticated && boards.TryGetValue(board, out long score);
+                callback(new LeaderboardScoreData { Valid = has, PlayerScore = has ? new PlayGamesScore { value = boards[board] } : null });
+            };
+            Engine.beforeUpdate += answer;
         }
         public void ShowLeaderboardUI(string board) { Debug.Log("leaderboard " + board); }
     }

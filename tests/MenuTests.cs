@@ -69,7 +69,7 @@ namespace Tests {
 
         [Fact]
         public void OpeningACaseRollsTheStripAndAddsAnItemOfThatCase() {
-            Play p = new Play().ToMenu().Run("tap cases/slot2", "tap cases/open", "wait 0.5");
+            Play p = new Play(false).Prefs("bpoints", 900).Start().ToMenu().Run("tap cases/slot2", "tap cases/open", "wait 0.5");
             ScrollScript item = Play.One<ScrollScript>();
             Vector3 before = item.transform.position;
             p.Run("wait 0.5");
@@ -84,12 +84,15 @@ namespace Tests {
             Assert.Equal(0, (int)Globals.CasesIII_count);
             Assert.False(Play.Find<Button>("cases/open").interactable);
             Assert.Null(Play.One<CaseScript>());
+            p.Run("tap shop/glove_5", "tap menuCanvas/casesMenu");
+            Assert.Equal("5", p.Text("cases/slot2/count"));
+            Assert.True(Play.Find<Button>("cases/open").interactable);
         }
 
         [Fact]
         public void InventoryEquipsAndSellsButNeverSlotZeroOrTheEquippedSlot() {
             Play p = new Play(false).Prefs("knives_slotsID", "1,7," + string.Join(",", new int[48])).Prefs("invKnives_count", 2)
-                .Start().ToMenu().Run("tap inventory/knives/slot0");
+                .Prefs("gloves_slotsID", "1,10," + string.Join(",", new int[48])).Prefs("invGloves_count", 2).Start().ToMenu().Run("tap inventory/knives/slot0");
             Assert.False(Play.Find<Button>("inventory/knives/sell").interactable);
             p.Run("tap inventory/knives/slot1", "tap inventory/knives/equip");
             Assert.Equal(7, PlayerPrefs.GetInt("curr_invID"));
@@ -103,6 +106,10 @@ namespace Tests {
             Assert.Equal("150 BP", p.Text("shop/bp"));
             Assert.Equal(0, PlayerPrefsX.GetIntArray("knives_slotsID")[1]);
             Assert.False(p.Active("inventory/knives/slot1"));
+            p.Run("tap inventory/gloves/slot1");
+            Assert.Equal("Sell\n\n\n900 BP", p.Text("inventory/cost2"));
+            p.Run("tap inventory/gloves/sell");
+            Assert.Equal(1050, (int)Globals.points);
         }
 
         [Fact]
@@ -112,6 +119,7 @@ namespace Tests {
             Random.InitState(3);
             p.Run("tap wheel/parent/wheelpanel(Clone)/spin", "wait 1");
             Assert.NotEqual(0f, Play.One<RouletteScript>().wheel_tr.eulerAngles.z);
+            Assert.False(Play.Find<Button>("wheel/parent/wheelpanel(Clone)/back").interactable);
             p.Run("wait 30");
             Assert.True(Play.Find<Button>("wheel/parent/wheelpanel(Clone)/back").interactable);
             string wait = p.Text("wheel/parent/wheelpanel(Clone)/spin/text");
@@ -170,7 +178,9 @@ namespace Tests {
         public void SyncFetchesBestScoresAndShowsRecords() {
             Play p = new Play().ToMenu();
             Social.ReportScore(65432, "bhop_blocks_speed", null);
-            p.Run("call sync Sync");
+            p.Run("call sync Sync", "wait 0.5");
+            Assert.Matches("^[1-9][0-9]%$", p.Text("menuCanvas/sync/value"));
+            p.Run("wait 1.5");
             Assert.Equal(65.432f, PlayerPrefs.GetFloat("bhop_blocks_speed"));
             Assert.False(p.Active("menuCanvas/sync"));
             Assert.Equal("65.432", p.Text("speedmaps/group0/bhop_blocks/record"));

@@ -96,6 +96,18 @@ namespace Tests {
         }
 
         [Fact]
+        public void WatchingARaceRoomLoadsItsSceneAsARace() {
+            Play p = new Play(false);
+            Room room = AddRoom("test_cup", "bhop_cave:bhop_caveprivate:pw");
+            Join(room, "racer", "FPSControllerBhop");
+            p.Start().ToMenu().Run("tap lobby/enter", "wait 0.1", "tap lobby/refresh", "tap lobby/rooms/test_cup/watch", "wait 0.2");
+            Assert.Equal("scene bhop_cave", p.log.Last(l => l.StartsWith("scene")));
+            Assert.True(Globals.isRace && Globals.isMP_SpectatorView);
+            Assert.Equal(room, PhotonNetwork.room);
+            Assert.Equal(("bhop_cave", "pw"), (Globals.raceMap, Globals.racePass));
+        }
+
+        [Fact]
         public void DiagnosticsConnectAndJoinOrMakeARoom() {
             Play p = new Play().ToMenu().Run("add PhotonTest", "wait 0.2");
             Assert.Contains("Joined Room", p.log);

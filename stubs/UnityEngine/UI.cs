@@ -78,7 +78,7 @@ namespace UnityEngine.UI {
         public Sprite sprite;
     }
     public class Selectable : MonoBehaviour {
-        public bool interactable = true;
+        public bool interactable { get; set; } = true;
     }
     public class Button : Selectable {
         public class ButtonClickedEvent : UnityEvent { }
