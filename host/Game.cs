@@ -53,7 +53,7 @@ namespace Host {
                 switch (w[0]) {
                     case "wait": Wait(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
                     case "tap": Tap(w[1]); break;
-                    case "call": Call(w[1], w[2], w.Length > 3 ? string.Join(" ", w.Skip(3)) : null); break;
+                    case "call": Call(w[1], w[2], w.Length > 3 ? new[] { string.Join(" ", w.Skip(3)) } : new string[0], false); break;
                     case "set": Set(w[1], string.Join(" ", w.Skip(2))); break;
                     case "drag":
                         Input.touches.Add(new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(float.Parse(w[1]), float.Parse(w[2])) });
@@ -61,6 +61,13 @@ namespace Host {
                         break;
                     case "screen": print(Screen()); break;
                     case "add": Add(w[1]); break;
+                    case "room": Room(w[1], w[2], w.Skip(3)); break;
+                    case "join": Join(w[1], w.Length > 2 ? w[2] : "FPSControllerBhop"); break;
+                    case "leave": Leave(w[1]); break;
+                    case "rpc":
+                        if (Find(w[1]).GetComponent<PhotonView>() == null) throw new ArgumentException(w[1] + " has no PhotonView");
+                        Call(w[1], w[2], w.Skip(3).ToArray(), true);
+                        break;
                     case "quit": End(); break;
                     default: print("error: unknown command " + w[0]); break;
                 }
@@ -84,15 +91,17 @@ namespace Host {
             else throw new ArgumentException(path + " has no interactable Button or Toggle");
         }
 
-        /// <summary>What a button's persistent call does: METHOD on the scripts of the object.</summary>
-        public void Call(string path, string method, string arg) {
+        /// <summary>What a button's persistent call does: METHOD on the scripts of the object, each
+        /// ARG taken as the parameter of its place; with rpc, another client's RPC to all, which
+        /// runs a [PunRPC] method here.</summary>
+        public void Call(string path, string method, string[] arg, bool rpc) {
             GameObject go = Find(path);
             foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>()) {
                 for (Type t = b.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
                     MethodInfo m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+                        .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == arg.Length && (!rpc || x.IsDefined(typeof(PunRPC))));
                     if (m == null) continue;
-                    object[] args = arg == null ? null : new[] { Convert(arg, m.GetParameters()[0].ParameterType) };
+                    object[] args = m.GetParameters().Select((p, i) => Convert(arg[i], p.ParameterType)).ToArray();
                     try {
                         m.Invoke(b, args);
                     } catch (TargetInvocationException e) {
@@ -108,6 +117,7 @@ namespace Host {
             if (typeof(Component).IsAssignableFrom(type)) return Find(arg).GetComponent(type);
             if (type == typeof(string)) return arg;
             if (type == typeof(bool)) return arg == "1" || arg == "true";
+            if (type == typeof(string[])) return arg.Split(',');
             return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
         }
 
@@ -117,6 +127,30 @@ namespace Host {
             else if (go.GetComponent<Slider>() is Slider s) s.value = float.Parse(value, CultureInfo.InvariantCulture);
             else if (go.GetComponent<Toggle>() is Toggle t) t.isOn = value == "1" || value == "true";
             else throw new ArgumentException(path + " has no InputField, Slider or Toggle");
+        }
+
+        /// <summary>Another client's room NAME with "map" MAP and "val" the server's time now, and
+        /// each NICK a player in it with its "FPSControllerBhop".</summary>
+        public void Room(string name, string map, System.Collections.Generic.IEnumerable<string> nicks) {
+            Room room = PhotonServer.AddRoom(name, new ExitGames.Client.Photon.Hashtable { { "map", map }, { "val", PhotonNetwork.time.ToString() } });
+            foreach (string nick in nicks)
+                PhotonServer.Instantiate(room, PhotonServer.AddPlayer(room, nick), "FPSControllerBhop", Others, Quaternion.identity);
+        }
+        /// <summary>Where other clients' players are made: beside the level's start.</summary>
+        static readonly Vector3 Others = new Vector3(3, 1, 0);
+
+        /// <summary>Another client joins this client's room with its prefab.</summary>
+        public void Join(string nick, string prefab) {
+            if (PhotonNetwork.room == null) throw new ArgumentException("not in a room");
+            GameObject go = PhotonServer.Instantiate(PhotonNetwork.room, PhotonServer.AddPlayer(PhotonNetwork.room, nick), prefab, Others, Quaternion.identity);
+            print(nick + " joined with view " + go.GetComponent<PhotonView>().viewID);
+        }
+
+        /// <summary>Another client leaves this client's room, and its objects go with it.</summary>
+        public void Leave(string nick) {
+            PhotonPlayer player = PhotonNetwork.playerList.FirstOrDefault(p => !p.IsLocal && p.NickName == nick);
+            if (PhotonNetwork.room == null || player == null) throw new ArgumentException("no other player " + nick + " in the room");
+            PhotonServer.RemovePlayer(PhotonNetwork.room, player);
         }
 
         public void Add(string className) {

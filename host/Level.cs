@@ -91,6 +91,7 @@ namespace Host {
             race.AddComponent<PhotonView>().viewID = 1;
             ob.cheatInf.AddPersistent(race.AddComponent<raceController>(), "CheaterInform", 0);
             race.GetComponent<raceController>().animatespeed = 0.5f;
+            race.GetComponent<raceController>().raceUIs = ob.raceUIs;
 
             gameManager gm = Obj("gameManager").AddComponent<gameManager>();
             gm.player = player;

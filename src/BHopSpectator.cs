@@ -31,7 +31,7 @@ public class BHopSpectator : Photon.MonoBehaviour {
 	void Update() {
 		if(!photonView.isMine)
 			return;
-		if(host == null && targetNum >= 0)
+		if(host == null)
 			nextTarget();
 		if(hostRunning)
 			hostTime += Time.deltaTime;

@@ -82,11 +82,16 @@ public class PhotonView : UnityEngine.MonoBehaviour {
     public bool isMine { get { return owner == null || owner.IsLocal; } }
     public static PhotonView Find(int viewID) { return UnityEngine.Object.FindObjectsOfType<PhotonView>().FirstOrDefault(v => v.viewID == viewID); }
     /// <summary>Runs the [PunRPC] method on this view's scripts when this client is a target; the
-    /// server's log (PhotonServer.rpcs) keeps every call, for the other clients.</summary>
-    public void RPC(string method, PhotonTargets target, params object[] args) { Send(method, target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered, args); }
-    public void RPC(string method, PhotonPlayer target, params object[] args) { Send(method, target.IsLocal, args); }
-    void Send(string method, bool here, object[] args) {
-        PhotonServer.rpcs.Add(viewID + " " + method + " " + string.Join(" ", args.Select(a => a is string[] l ? string.Join(",", l) : a)));
+    /// server's log (PhotonServer.rpcs) keeps every call, for the other clients, and what goes to
+    /// another client is printed.</summary>
+    public void RPC(string method, PhotonTargets target, params object[] args) {
+        Send(method, target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered, PhotonNetwork.playerList.Any(p => !p.IsLocal) ? target.ToString() : null, args);
+    }
+    public void RPC(string method, PhotonPlayer target, params object[] args) { Send(method, target.IsLocal, target.IsLocal ? null : target.NickName, args); }
+    void Send(string method, bool here, string others, object[] args) {
+        string call = viewID + " " + method + " " + string.Join(" ", args.Select(a => a is string[] l ? string.Join(",", l) : a));
+        PhotonServer.rpcs.Add(call);
+        if (others != null) Debug.Log("rpc to " + others + ": " + call);
         if (here) gameObject.SendMessage(method, args);
     }
 }
@@ -172,7 +177,12 @@ public static class PhotonNetwork {
         else answers.Add(a);
     }
 
+    /// <summary>Refused, with an error printed, while connected or in a room.</summary>
     public static bool ConnectUsingSettings(string gameVersion) {
+        if (online || room != null) {
+            Debug.Log("ConnectUsingSettings failed: already connected");
+            return false;
+        }
         offlineMode = false;
         Answer(() => {
             online = true;

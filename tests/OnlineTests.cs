@@ -232,6 +232,14 @@ namespace Tests {
         }
 
         [Fact]
+        public void RaceChosenBeforeEnteringTheLobbyShowsItsTextsWithoutARoom() {
+            Play p = new Play().Level("setMode_MP_RaceBhop").Run("wait 0.5");
+            Assert.Null(PhotonNetwork.room);
+            Assert.True(p.Active("gameCanvas/race2"));
+            Assert.DoesNotContain(p.log, l => l.StartsWith("IndexOutOfRangeException"));
+        }
+
+        [Fact]
         public void MissedRaceStartSwitchesToViewer() {
             Play p = new Play(false);
             Room room = AddRoom("test_late", "bhop_blocks:bhop_blocks", "a");

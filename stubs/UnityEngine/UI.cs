@@ -70,7 +70,9 @@ namespace UnityEngine.UI {
         public Color color = Color.white;
     }
     public class Text : Graphic {
-        public string text = "";
+        string value = "";
+        /// <summary>Null reads "", as the engine's Text keeps it.</summary>
+        public string text { get { return value; } set { this.value = value ?? ""; } }
         public TextAnchor alignment;
         public int fontSize = 14;
     }
