@@ -61,7 +61,7 @@ namespace Host {
                         break;
                     case "screen": print(Screen()); break;
                     case "add": Add(w[1]); break;
-                    case "room": Room(w[1], w[2], w.Skip(3)); break;
+                    case "room": Room(w[1], w[2], w.Skip(3).ToArray()); break;
                     case "join": Join(w[1], w.Length > 2 ? w[2] : "FPSControllerBhop"); break;
                     case "leave": Leave(w[1]); break;
                     case "rpc":
@@ -131,7 +131,7 @@ namespace Host {
 
         /// <summary>Another client's room NAME with "map" MAP and "val" the server's time now, and
         /// each NICK a player in it with its "FPSControllerBhop".</summary>
-        public void Room(string name, string map, System.Collections.Generic.IEnumerable<string> nicks) {
+        public void Room(string name, string map, string[] nicks) {
             Room room = PhotonServer.AddRoom(name, new ExitGames.Client.Photon.Hashtable { { "map", map }, { "val", PhotonNetwork.time.ToString() } });
             foreach (string nick in nicks)
                 PhotonServer.Instantiate(room, PhotonServer.AddPlayer(room, nick), "FPSControllerBhop", Others, Quaternion.identity);

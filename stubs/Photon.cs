@@ -180,7 +180,7 @@ public static class PhotonNetwork {
     /// <summary>Refused, with an error printed, while connected or in a room.</summary>
     public static bool ConnectUsingSettings(string gameVersion) {
         if (online || room != null) {
-            Debug.Log("ConnectUsingSettings failed: already connected");
+            Debug.Log("ConnectUsingSettings failed: connected or in a room");
             return false;
         }
         offlineMode = false;
