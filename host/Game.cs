@@ -130,9 +130,13 @@ namespace Host {
         }
 
         /// <summary>Another client's room NAME with "map" MAP and "val" the server's time now, and
-        /// each NICK a player in it with its "FPSControllerBhop".</summary>
+        /// each NICK a player in it with its "FPSControllerBhop". A room that exists publishes the
+        /// two anew, as a race's winner does.</summary>
         public void Room(string name, string map, string[] nicks) {
-            Room room = PhotonServer.AddRoom(name, new ExitGames.Client.Photon.Hashtable { { "map", map }, { "val", PhotonNetwork.time.ToString() } });
+            var properties = new ExitGames.Client.Photon.Hashtable { { "map", map }, { "val", PhotonNetwork.time.ToString() } };
+            Room room = PhotonServer.rooms.FirstOrDefault(r => r.Name == name);
+            if (room != null) room.SetCustomProperties(properties);
+            else room = PhotonServer.AddRoom(name, properties, 100);
             foreach (string nick in nicks)
                 PhotonServer.Instantiate(room, PhotonServer.AddPlayer(room, nick), "FPSControllerBhop", Others, Quaternion.identity);
         }

@@ -59,6 +59,9 @@ namespace Host {
             GameObject config = Obj("config");
             ExcelParser parser = config.AddComponent<ExcelParser>();
             parser.mapparser = false;
+            // The scene's stored config, kept until the server's is read.
+            parser.configkeys.Add(new ExcelParser.configvals("Versions", new[] { "42" }.ToList()));
+            parser.configkeys.Add(new ExcelParser.configvals("TitleConstraints", new[] { "idiot&loser&cheater" }.ToList()));
             UpdatesCheker updates = config.AddComponent<UpdatesCheker>();
             updates.curVersion = 42;
             updates.message = Obj("update", ui, false);

@@ -102,6 +102,13 @@ public class BHopController : Photon.MonoBehaviour {
 			gyroYaw = g;
 		}
 		transform.rotation = Quaternion.Euler(0f, transform.eulerAngles.y + turn, 0f);
+		// The spectator host's restarts, respawns and pauses (Globals.status_last, set by
+		// gameManager) reach its viewers' clocks once each.
+		if(Globals.status_last == 1)
+			rpc.TimeStart(Globals.Time);
+		else if(Globals.status_last == 2)
+			rpc.TimeStop(Globals.Time);
+		Globals.status_last = 0;
 		// While the run stands (dead or finished) the player neither moves nor falls.
 		if(Globals.Dead || Globals.Finish)
 			return;
@@ -178,10 +185,10 @@ public class BHopController : Photon.MonoBehaviour {
 		int bp = record ? recordBP : finishBP;
 		Globals.receivePoints(bp);
 		if(Social.localUser.authenticated) {
-			Social.ReportScore((long)(Globals.Time * 1000f), key, null);
+			Social.ReportScore((long)System.Math.Round(Globals.Time * 1000.0), key, null);
 			PlayGamesPlatform.Instance.LoadScores(key, LeaderboardStart.TopScores, 1, LeaderboardCollection.Public, LeaderboardTimeSpan.AllTime, (data) => {
 				if(data.Valid)
-					wrUI.text = "World record: " + (data.PlayerScore.value / 1000f).ToString("F3");
+					wrUI.text = "World record: " + (data.Scores[0].value / 1000f).ToString("F3");
 			});
 		}
 		finishScreen.SetActive(true);

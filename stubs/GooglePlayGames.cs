@@ -21,6 +21,7 @@ namespace GooglePlayGames {
     public class LeaderboardScoreData {
         public bool Valid { get; internal set; }
         public IScore PlayerScore { get; internal set; }
+        public IScore[] Scores { get; internal set; }
     }
 
     public class PlayGamesPlatform : ISocialPlatform {
@@ -45,8 +46,10 @@ namespace GooglePlayGames {
             Action answer = null;
             answer = () => {
                 Engine.beforeUpdate -= answer;
+                // The board's only player is this machine's user, so its top score is theirs.
                 bool has = user.authenticated && boards.TryGetValue(board, out long score);
-                callback(new LeaderboardScoreData { Valid = has, PlayerScore = has ? new PlayGamesScore { value = boards[board] } : null });
+                IScore mine = has ? new PlayGamesScore { value = boards[board] } : null;
+                callback(new LeaderboardScoreData { Valid = has, PlayerScore = mine, Scores = has ? new[] { mine } : new IScore[0] });
             };
             Engine.beforeUpdate += answer;
         }

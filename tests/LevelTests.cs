@@ -26,7 +26,7 @@ namespace Tests {
             Assert.Equal(Globals.Time, PlayerPrefs.GetFloat("bhop_blocks"));
             Assert.Equal("Best time: " + Globals.Time.ToString("F3"), p.Text("gameCanvas/finish/besttime"));
             Assert.Equal("+50 BP", p.Text("gameCanvas/finish/reward"));
-            Assert.Equal("World record: " + ((long)(Globals.Time * 1000f) / 1000f).ToString("F3"), p.Text("gameCanvas/finish/wr"));
+            Assert.Equal("World record: " + Globals.Time.ToString("F3"), p.Text("gameCanvas/finish/wr"));
             Assert.Equal(50, (int)Globals.points);
             Assert.Contains("interstitial ad YOUR_AD_UNIT_ID", p.log);
         }

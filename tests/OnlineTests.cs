@@ -8,7 +8,7 @@ namespace Tests {
     /// <summary>The lobby, spectators and races, with other clients put on the Photon stand-in.</summary>
     public class OnlineTests {
         static Room AddRoom(string name, string map, params string[] nicks) {
-            Room room = PhotonServer.AddRoom(name, new Hashtable { { "map", map }, { "val", PhotonNetwork.time.ToString() } });
+            Room room = PhotonServer.AddRoom(name, new Hashtable { { "map", map }, { "val", PhotonNetwork.time.ToString() } }, 100);
             foreach (string nick in nicks) PhotonServer.AddPlayer(room, nick);
             return room;
         }
@@ -34,7 +34,7 @@ namespace Tests {
             Assert.Equal("bhop_blocks", GameObject.Find("maps/group0").transform.GetChild(0).name);
             Assert.Equal(new[] { "bhop_sand", "bhop_platinum" }, Enumerable.Range(0, 2).Select(i => GameObject.Find("menuCanvas/maps").transform.Find("group1").GetChild(i).name));
             Assert.Equal("Players: 1", p.Text("speedmaps/group0/bhop_cave/online"));
-            Assert.Equal("3/0", p.Text("lobby/rooms/bhop_sand/room_play"));
+            Assert.Equal("3/100", p.Text("lobby/rooms/bhop_sand/room_play"));
             Assert.Equal("bhop_sand", Play.Find<Image>("lobby/rooms/bhop_sand/Image").sprite.name);
             Assert.True(p.Active("lobby/rooms/bhop_cave_speed/bhop_cave"));
             p.Run("set lobby/search/input cave");
@@ -135,6 +135,8 @@ namespace Tests {
             p.Run("call gameCanvas AddTouch", "wait 1");
             Assert.Contains(viewer.viewID + " RPC_PListSync 1 viewer", PhotonServer.rpcs);
             Assert.Contains(viewer.viewID + " RPC_TimeStart 0", PhotonServer.rpcs);
+            p.Run("call gameCanvas gameRestart", "wait 0.1");
+            Assert.Equal(2, PhotonServer.rpcs.Count(r => r == viewer.viewID + " RPC_TimeStart 0"));
             Assert.Contains(PhotonServer.rpcs, r => r.StartsWith(viewer.viewID + " RPC_SyncSpeed 6"));
         }
 
@@ -208,8 +210,7 @@ namespace Tests {
             Play p = Race("cup");
             Room room = PhotonNetwork.room;
             PhotonView rival = Join(room, "rival", "FPSControllerBhop");
-            Play.One<raceController>().photonView.RPC("RaceFinish", PhotonTargets.All, "rival", "12.5");
-            p.Run("wait 0.2");
+            p.Run("wait 30.5", "call gameCanvas AddTouch", "wait 2", "room test_cup bhop_blocks:bhop_blocks", "rpc raceController RaceFinish rival 12.5", "wait 0.2");
             Assert.Equal("rival wins!!!\nTime: 12.5", p.Text("gameCanvas/race1"));
             p.Run("wait 30.5", "call gameCanvas AddTouch", "wait 2");
             Assert.False(Play.One<raceController>().racebegan);
@@ -217,6 +218,9 @@ namespace Tests {
             p.Run("wait 0.2");
             Assert.Equal("You win!\nEveryone left the map.", p.Text("gameCanvas/race1"));
             Assert.Equal(0, (int)Globals.points);
+            AddRoom("test_next", "bhop_blocks:bhop_blocks", "dan");
+            p.Run("call gameCanvas gameExit", "wait 0.5");
+            Assert.Equal("bhop_blocks", GameObject.Find("lobby/races").transform.GetChild(1).Find("roommap").GetComponent<Text>().text);
         }
 
         [Fact]
