@@ -133,7 +133,7 @@ namespace Host {
         /// each NICK a player in it with its "FPSControllerBhop". A room that exists publishes the
         /// two anew, as a race's winner does.</summary>
         public void Room(string name, string map, string[] nicks) {
-            var properties = new ExitGames.Client.Photon.Hashtable { { "map", map }, { "val", PhotonNetwork.time.ToString() } };
+            var properties = new ExitGames.Client.Photon.Hashtable { { "map", map }, { "val", PhotonNetwork.time.ToString(CultureInfo.InvariantCulture) } };
             Room room = PhotonServer.rooms.FirstOrDefault(r => r.Name == name);
             if (room != null) room.SetCustomProperties(properties);
             else room = PhotonServer.AddRoom(name, properties, 100);

@@ -30,12 +30,16 @@ public class ExcelParser : MonoBehaviour
 		UnityWebRequest myHttpWebRequest = UnityWebRequest.Get ("http://www.microsoft.com");
 		yield return myHttpWebRequest.Send();
 		netTime = myHttpWebRequest.GetResponseHeader ("date");
+		myHttpWebRequest.Dispose ();
 		timestate = false;
 	}
 
 	IEnumerator loadconfigs(string url) {
 		WWW www = new WWW (url);
 		yield return www;
+		// A failed download keeps the configs and the cache as they are.
+		if (www.error != null)
+			yield break;
 		string[] readedval = www.text.Split ('\n');
 		bool paramsque = false;
 		string finalkeys = string.Empty;
@@ -52,7 +56,7 @@ public class ExcelParser : MonoBehaviour
 				}
 			}
 
-			if (paramsque) {
+			if (paramsque && readedval [i].Length > 0) {
 				configkeys.Add (new configvals (readedval [i].Split (':') [0], new List<string> ()));
 				finalkeys = finalkeys +
 					"CK_" +
@@ -84,7 +88,7 @@ public class ExcelParser : MonoBehaviour
 		} else {
 			if (PlayerPrefs.HasKey ("ConfigKeysCount")) {
 				string[] readkeys = PlayerPrefs.GetString ("ConfigKeysCount").Split(':');
-				if (readkeys.Length > 1) {
+				if (readkeys [0].Length > 0) {
 					for (int i = 0; i < readkeys.Length; i++) {
 						// The "CK_" prefix is stripped so keyname matches GetValueByKey lookups.
 						configkeys.Add (new configvals (readkeys [i].Replace ("CK_", string.Empty), new List<string> (PlayerPrefs.GetString (readkeys [i]).Split (':'))));

@@ -23,6 +23,8 @@ public class LoadBundle : MonoBehaviour
             new_comps.AddRange(owners);
             queue_owners.Add(new_comps);
         }
+        else
+            queue_owners[loading_queue.IndexOf(objname)].AddRange(owners);
     }
 
     IEnumerator GetAssetBundle(string lname)
@@ -33,8 +35,11 @@ public class LoadBundle : MonoBehaviour
         WWW download = WWW.LoadFromCacheOrDownload(url, int.MaxValue);
         yield return download;
         AssetBundle new_obj = download.assetBundle;
-        for (int a = 0; a < queue_owners[0].Count; a++)
-            queue_owners[0][a].SendMessage("OnObjLoaded", new_obj);
+        download.Dispose();
+        // A failed download is sent to nobody; the map can be asked for again.
+        if (new_obj != null)
+            for (int a = 0; a < queue_owners[0].Count; a++)
+                queue_owners[0][a].SendMessage("OnObjLoaded", new_obj);
         loading_queue.RemoveAt(0);
         queue_owners.RemoveAt(0);
         isloading = false;

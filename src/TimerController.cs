@@ -29,15 +29,17 @@ public class TimerController : MonoBehaviour {
    public bool UpdateTimer()
     {
         bool exist = true;
-        curentvalue = TimeSpan.FromMilliseconds(Environment.TickCount);
+        curentvalue = TimeSpan.FromMilliseconds((uint)Environment.TickCount);
         if (PlayerPrefs.HasKey("LastSTime"))
         {
-            lastvalue = TimeSpan.FromMilliseconds(PlayerPrefs.GetInt("LastSTime"));
+            lastvalue = TimeSpan.FromMilliseconds((uint)PlayerPrefs.GetInt("LastSTime"));
+            TimeSpan sincesave = DateTime.UtcNow - new DateTime(Convert.ToInt64(PlayerPrefs.GetString("LastSDate", DateTime.UtcNow.Ticks.ToString())));
             print(lastvalue + "  :  " + curentvalue + "  :  " + Environment.TickCount);
 
-            // TickCount restarts at boot, so a larger saved value means a reboot. Then only uptime
-            // counts: saved 5,000,000 ms and now 120,000 ms give 2 minutes.
-            if (lastvalue > curentvalue)
+            // TickCount restarts at boot, so a larger saved value, or more time on the clock since
+            // the save than since boot, means a reboot. Then only uptime counts: saved 5,000,000 ms
+            // and now 120,000 ms give 2 minutes.
+            if (lastvalue > curentvalue || sincesave > curentvalue)
             {
                 finalvalue = curentvalue;
             }
@@ -52,11 +54,13 @@ public class TimerController : MonoBehaviour {
     public void SetLastTime()
     {
         PlayerPrefs.SetInt("LastSTime", Environment.TickCount);
+        PlayerPrefs.SetString("LastSDate", DateTime.UtcNow.Ticks.ToString());
         PlayerPrefs.Save();
     }
     public void DeleteLastTime()
     {
         PlayerPrefs.DeleteKey("LastSTime");
+        PlayerPrefs.DeleteKey("LastSDate");
         PlayerPrefs.Save();
     }
 }

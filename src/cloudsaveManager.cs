@@ -17,6 +17,7 @@ public class cloudsaveManager : MonoBehaviour {
 	public string defaultValue;
 
     private bool needExit;
+    private bool saveFailed;
 
     public invManager _invManager;
     public CaseManager _caseManager;
@@ -44,6 +45,7 @@ public class cloudsaveManager : MonoBehaviour {
     public IEnumerator InitSave() {
         _panel.SetActive(true);
         _progr.text = "0/14";
+        saveFailed = false;
 
         PlayerPrefs.Save();
 
@@ -75,6 +77,10 @@ public class cloudsaveManager : MonoBehaviour {
         _progr.text = "13/14";
         yield return StartCoroutine(DoSaveInv("gloves_slotsID"));
         _progr.text = "14/14";
+        if(saveFailed) {
+            _progr.text = "Save failed";
+            yield return new WaitForSeconds(2f);
+        }
 
         _panel.SetActive(false);
     }
@@ -85,7 +91,9 @@ public class cloudsaveManager : MonoBehaviour {
 
 			yield return StartCoroutine (web.Save<string> (id, value));
 
-			if (web.Request.isHttpError || web.Request.isNetworkError) {}
+			if (web.Request.isHttpError || web.Request.isNetworkError) {
+				saveFailed = true;
+			}
 		}
 	}
 
@@ -164,7 +172,9 @@ public class cloudsaveManager : MonoBehaviour {
 
             yield return StartCoroutine(web.Save<string>(id, PlayerPrefs.GetString(id)));
 
-            if(web.Request.isHttpError || web.Request.isNetworkError) { }
+            if(web.Request.isHttpError || web.Request.isNetworkError) {
+                saveFailed = true;
+            }
         }
     }
 

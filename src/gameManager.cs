@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 using UnityEngine.SceneManagement;
 
 /// <summary>
@@ -277,8 +278,8 @@ public class gameManager : MonoBehaviour
 
 		// Race rooms store "scene:raceMap" plus "private:" and the password when one is set, e.g.
 		// scene "a", map "b", pass "c" gives "a:bprivate:c"; other rooms store the scene name.
-		// "val" holds the Photon time as text.
-		ExitGames.Client.Photon.Hashtable roomCustomProperties = new ExitGames.Client.Photon.Hashtable() {{"map", (Globals.isRace)?SceneManager.GetActiveScene().name + ":" + Globals.raceMap + ((Globals.racePass.Length > 0)?(("private:" + Globals.racePass)):string.Empty):SceneManager.GetActiveScene().name }, {"val", PhotonNetwork.time.ToString()}};
+		// "val" holds the Photon time as text, in the invariant culture.
+		ExitGames.Client.Photon.Hashtable roomCustomProperties = new ExitGames.Client.Photon.Hashtable() {{"map", (Globals.isRace)?SceneManager.GetActiveScene().name + ":" + Globals.raceMap + ((Globals.racePass.Length > 0)?(("private:" + Globals.racePass)):string.Empty):SceneManager.GetActiveScene().name }, {"val", PhotonNetwork.time.ToString(CultureInfo.InvariantCulture)}};
         roomOptions.CustomRoomProperties = roomCustomProperties;
         roomOptions.CustomRoomPropertiesForLobby = new string[] { "map", "val" };
         

@@ -16,12 +16,12 @@ public class liftTrigger : Photon.MonoBehaviour
     void OnTriggerEnter (Collider pl) {
         // Only the locally owned controller is affected; exit restores gravity to 12 in speedrun
         // and 15 otherwise.
-        if (player && pl.gameObject.GetComponent<BHopController>().photonView.isMine) {
+        if (player && pl.gameObject.GetComponent<BHopController>() && pl.gameObject.GetComponent<BHopController>().photonView.isMine) {
 			player.gravity = -1F;
         }
     }
     void OnTriggerExit (Collider pl) {
-		if (player && pl.gameObject.GetComponent<BHopController>().photonView.isMine) {
+		if (player && pl.gameObject.GetComponent<BHopController>() && pl.gameObject.GetComponent<BHopController>().photonView.isMine) {
             if(!Globals.isSpeedrun)
 				player.gravity = 15F;
 			if(Globals.isSpeedrun)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -54,7 +55,7 @@ public class raceController : Photon.MonoBehaviour
     public void OnPhotonCustomRoomPropertiesChanged(Hashtable propertiesThatChanged)
     {
         if (propertiesThatChanged.ContainsKey("val"))
-            racetimer = Double.Parse(propertiesThatChanged["val"].ToString());
+            racetimer = Double.Parse(propertiesThatChanged["val"].ToString(), CultureInfo.InvariantCulture);
     }
 
     float updtaeinfotimer = 1f;
@@ -241,7 +242,7 @@ public class raceController : Photon.MonoBehaviour
                                 PhotonNetwork.room.SetCustomProperties(new Hashtable()
                                 {
                                     {"map",(Globals.isRace? SceneManager.GetActiveScene().name+":" +Globals.raceMap  + (Globals.racePass.Length>0? "private:" + Globals.racePass : String.Empty) : SceneManager.GetActiveScene().name)},
-                                    {"val",PhotonNetwork.time.ToString()}
+                                    {"val",PhotonNetwork.time.ToString(CultureInfo.InvariantCulture)}
                                 });
                             }
                         }
@@ -337,7 +338,7 @@ public class raceController : Photon.MonoBehaviour
         PhotonNetwork.room.SetCustomProperties(new Hashtable()
         {
             {"map",(Globals.isRace? SceneManager.GetActiveScene().name+":" +Globals.raceMap + (Globals.racePass.Length>0? "private:" + Globals.racePass : String.Empty) : SceneManager.GetActiveScene().name)},
-            {"val",PhotonNetwork.time.ToString()}
+            {"val",PhotonNetwork.time.ToString(CultureInfo.InvariantCulture)}
         });
         GetComponent<PhotonView>().RPC("RaceFinish", PhotonTargets.All,  winnername, winnertime);
     }

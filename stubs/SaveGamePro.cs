@@ -32,8 +32,10 @@ namespace BayatGames.SaveGamePro.Networking {
                 ? JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, Dictionary<string, string>>>>(File.ReadAllText(storePath))
                 : new Dictionary<string, Dictionary<string, Dictionary<string, string>>>();
         }
-        /// <summary>The user's values on this url's server; a wrong password is refused (401).</summary>
+        /// <summary>The user's values on this url's server; a wrong password is refused (401), and
+        /// a device that is not reachable gets none (a network error).</summary>
         Dictionary<string, string> Values(Dictionary<string, Dictionary<string, Dictionary<string, string>>> store) {
+            if (Application.internetReachability == NetworkReachability.NotReachable) return null;
             if (!store.TryGetValue(url, out var users)) store[url] = users = new Dictionary<string, Dictionary<string, string>>();
             if (!users.TryGetValue(user, out var values)) users[user] = values = new Dictionary<string, string> { { "", password } };
             return values[""] == password ? values : null;

@@ -79,6 +79,19 @@ namespace Tests {
         }
 
         [Fact]
+        public void MapAfterAFailedDownloadAndAskedForTwiceLoads() {
+            Play p = new Play().ToMenu().Run("call modeManager setMode_Offline");
+            Application.internetReachability = NetworkReachability.NotReachable;
+            p.Run("tap maps/group0/bhop_iceberg", "wait 0.1");
+            Assert.Equal("scene menu", p.log.FindLast(l => l.StartsWith("scene")));
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            MapsUpdater mu = Play.One<ChatNewGui>().GetComponent<MapsUpdater>();
+            mu.LoadMap("maps/bhop_iceberg", mu);
+            p.Run("tap maps/group0/bhop_iceberg", "wait 0.1");
+            Assert.Equal("scene bhop_iceberg", p.log[p.log.Count - 1]);
+        }
+
+        [Fact]
         public void BundlesLoadOneAfterAnotherInTheirQueue() {
             new Play().ToMenu();
             MapsUpdater mu = Play.One<ChatNewGui>().GetComponent<MapsUpdater>();

@@ -154,6 +154,15 @@ namespace Tests {
         }
 
         [Fact]
+        public void ConfigThatFailsToDownloadKeepsTheCache() {
+            Play p = new Play(false).Prefs("ConfigKeysCount", "CK_Versions").Prefs("CK_Versions", "41").Start().Run("wait 1");
+            Application.internetReachability = NetworkReachability.NotReachable;
+            p.Run("wait 1.5");
+            Assert.Equal("CK_Versions", PlayerPrefs.GetString("ConfigKeysCount"));
+            Assert.Equal("idiot&loser&cheater", Play.One<ExcelParser>().GetValueByKey("TitleConstraints", 0));
+        }
+
+        [Fact]
         public void CloudSaveKeepsTheFourteenValuesAndLoadsThemBack() {
             Play p = new Play().ToMenu().Run("call shop addCash_1000", "tap cloud/save", "wait 1");
             Assert.Equal("14/14", Play.One<cloudsaveManager>()._progr.text);
@@ -165,6 +174,11 @@ namespace Tests {
             Assert.Equal(1, (int)Globals.CasesI_count);
             Assert.Equal("1000 BP", p.Text("shop/bp"));
             Assert.Equal("1", p.Text("cases/slot0/count"));
+            Application.internetReachability = NetworkReachability.NotReachable;
+            p.Run("tap cloud/save", "wait 1");
+            Assert.Equal("Save failed", Play.One<cloudsaveManager>()._progr.text);
+            p.Run("wait 2");
+            Assert.False(p.Active("cloud/panel"));
         }
 
         [Fact]
@@ -224,7 +238,12 @@ namespace Tests {
             Assert.InRange(timer.GetTimerValue().TotalSeconds, 5, 6);
             PlayerPrefs.SetInt("LastSTime", int.MaxValue);
             timer.UpdateTimer();
-            Assert.InRange(timer.GetTimerValue().TotalMilliseconds, System.Environment.TickCount - 1000, System.Environment.TickCount);
+            Assert.InRange(timer.GetTimerValue().TotalMilliseconds, (uint)System.Environment.TickCount - 1000, (uint)System.Environment.TickCount);
+            System.TimeSpan uptime = System.TimeSpan.FromMilliseconds((uint)System.Environment.TickCount);
+            PlayerPrefs.SetInt("LastSTime", 5000);
+            PlayerPrefs.SetString("LastSDate", (System.DateTime.UtcNow - uptime - System.TimeSpan.FromHours(1)).Ticks.ToString());
+            timer.UpdateTimer();
+            Assert.InRange(timer.GetTimerValue(), uptime - System.TimeSpan.FromSeconds(1), uptime + System.TimeSpan.FromSeconds(1));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using ExitGames.Client.Photon;
 using UnityEngine;
@@ -8,7 +9,7 @@ namespace Tests {
     /// <summary>The lobby, spectators and races, with other clients put on the Photon stand-in.</summary>
     public class OnlineTests {
         static Room AddRoom(string name, string map, params string[] nicks) {
-            Room room = PhotonServer.AddRoom(name, new Hashtable { { "map", map }, { "val", PhotonNetwork.time.ToString() } }, 100);
+            Room room = PhotonServer.AddRoom(name, new Hashtable { { "map", map }, { "val", PhotonNetwork.time.ToString(System.Globalization.CultureInfo.InvariantCulture) } }, 100);
             foreach (string nick in nicks) PhotonServer.AddPlayer(room, nick);
             return room;
         }
@@ -221,6 +222,18 @@ namespace Tests {
             AddRoom("test_next", "bhop_blocks:bhop_blocks", "dan");
             p.Run("call gameCanvas gameExit", "wait 0.5");
             Assert.Equal("bhop_blocks", GameObject.Find("lobby/races").transform.GetChild(1).Find("roommap").GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void RaceCountdownFromAClientWithAnotherDecimalSeparator() {
+            Play p = Race("cup");
+            CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.CurrentCulture = comma;
+            p.Run("wait 10", "room test_cup bhop_blocks:bhop_blocks", "wait 0.2");
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            Assert.Equal("Race starts in: 30", p.Text("gameCanvas/race0"));
         }
 
         [Fact]

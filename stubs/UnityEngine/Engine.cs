@@ -101,12 +101,14 @@ namespace UnityEngine {
             }
             return found;
         }
-        /// <summary>Calls a script's method by name, with arg (or args) when it takes them; an
-        /// exception is printed and the frame goes on, as in the engine.</summary>
+        /// <summary>Calls a script's method by name, with arg (or args) when it takes them, and a
+        /// null arg for a method that takes one; an exception is printed and the frame goes on, as
+        /// in the engine.</summary>
         internal static object Call(object target, string name, object arg) {
             object[] args = arg as object[] ?? (arg == null ? new object[0] : new[] { arg });
             MethodInfo[] found = Methods(target.GetType(), name);
             MethodInfo m = found.FirstOrDefault(x => x.GetParameters().Length == args.Length) ?? found.FirstOrDefault(x => x.GetParameters().Length == 0);
+            if (m == null && arg == null) { m = found.FirstOrDefault(x => x.GetParameters().Length == 1); args = new object[1]; }
             if (m == null) return null;
             try {
                 return m.Invoke(target, m.GetParameters().Length == 0 ? null : args);

@@ -35,6 +35,7 @@ namespace UnityEngine {
             if (file != null) assetBundle = new AssetBundle { name = Path.GetFileName(file) };
         }
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
+        public void Dispose() { }
     }
 
     public static class Caching {
@@ -61,7 +62,10 @@ namespace UnityEngine.Networking {
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
         UnityWebRequest(string url) { this.url = url; }
         public static UnityWebRequest Get(string url) { return new UnityWebRequest(url); }
-        internal static UnityWebRequest Answer(long code) { return new UnityWebRequest("") { responseCode = code }; }
+        internal static UnityWebRequest Answer(long code) {
+            bool unreachable = Application.internetReachability == NetworkReachability.NotReachable;
+            return new UnityWebRequest("") { responseCode = unreachable ? 0 : code, isNetworkError = unreachable };
+        }
         public AsyncOperation Send() {
             string file = WebServer.FileOf(url);
             isNetworkError = Application.internetReachability == NetworkReachability.NotReachable;
@@ -72,5 +76,6 @@ namespace UnityEngine.Networking {
         }
         public AsyncOperation SendWebRequest() { return Send(); }
         public string GetResponseHeader(string name) { return headers.TryGetValue(name, out string v) ? v : null; }
+        public void Dispose() { }
     }
 }
