@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
 using UnityEngine.SceneManagement;
@@ -25,8 +24,6 @@ public class RouletteScript : MonoBehaviour {
 	public shopManager shop_manager;
 
 	private ExcelParser EP;
-
-	private static Dictionary<string, int> hx;
 
 	private void Start () {
 		EP = FindObjectOfType<ExcelParser>();

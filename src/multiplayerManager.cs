@@ -20,7 +20,6 @@ public class multiplayerManager : MonoBehaviour
     public Sprite[] MPMap_sprites;
 	public Text pl_online;
     private bool isSynced;
-    private static Dictionary<string, int> hk;
 	
 	public void Start()
     {        
