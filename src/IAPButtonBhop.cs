@@ -43,10 +43,8 @@ public class IAPButtonBhop : MonoBehaviour
 	void Start()
 	{
 
-		IAPButtonBhop tmp_Reference = this;
-
 		// Register this button with the shop manager
-		shopManager.RegisterButton(tmp_Reference);
+		shopManager.RegisterButton(this);
 
 		// Ensure that any existing Button listeners are
 		// cleared to avoid double-send.
@@ -54,7 +52,7 @@ public class IAPButtonBhop : MonoBehaviour
 
 		// Initiate the purchase when the button is clicked
 		m_Button.onClick.AddListener(delegate {
-				shopManager.DoPurchase(tmp_Reference);
+				shopManager.DoPurchase(this);
 				});
 	}
 }
