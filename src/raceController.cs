@@ -58,7 +58,7 @@ public class raceController : Photon.MonoBehaviour
             racetimer = Double.Parse(propertiesThatChanged["val"].ToString(), CultureInfo.InvariantCulture);
     }
 
-    float updtaeinfotimer = 1f;
+    float updateinfotimer = 1f;
 
     void Update()
     {
@@ -91,9 +91,9 @@ public class raceController : Photon.MonoBehaviour
             // empty the timer is not reset, so it retries every frame.
             if (PhotonNetwork.room != null && raceUIs[2] != null)
             {
-                updtaeinfotimer += Time.deltaTime;
+                updateinfotimer += Time.deltaTime;
 
-                if (updtaeinfotimer > 1)
+                if (updateinfotimer > 1)
                 {
                     string[] players = new string[0];
                     string[] spectators = new string[0];
@@ -126,7 +126,7 @@ public class raceController : Photon.MonoBehaviour
                         }
                     }
                     if (curplayers.Length > 0 || curspectators.Length > 0)
-                        updtaeinfotimer = 0f;
+                        updateinfotimer = 0f;
                 }
             }
 
